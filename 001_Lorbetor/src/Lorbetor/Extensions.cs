@@ -42,6 +42,22 @@ namespace Lorbetor
       return source.Select(selector).Delimit(delimiter);
     }
 
+    public static string Delimit(this IEnumerable<string> source, string delimiter)
+    {
+      if (source == null)
+        throw new ArgumentNullException("source");
+
+      return string.Join(delimiter, source);
+    }
+
+    public static IEnumerable<int> AsEnumerable(this Stream stream)
+    {
+      if (stream == null)
+        throw new ArgumentNullException("stream");
+
+      return streamImpl(stream);
+    }
+
     [DebuggerHidden]
     [DebuggerStepThrough]
     private static IEnumerable<int> streamImpl(Stream stream)
