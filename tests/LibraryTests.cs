@@ -58,11 +58,12 @@ namespace Lorbetor.Tests
         }
 
         [Fact]
-        public void SplitDropsTheFirstGroupAndEndsAtAnEmptyGroup()
+        public void SplitKeepsTheFirstGroupAndGoesOnPastAnEmptyGroup()
         {
             var groups = new[] { 1, 0, 2, 3, 0, 4, 0, 0, 5 }.Split(0, null);
 
-            Assert.Equal(new[] { new[] { 2, 3 }, new[] { 4 } }, groups);
+            Assert.Equal(new[] { new[] { 1 }, new[] { 2, 3 }, new[] { 4 }, new int[0], new[] { 5 } }, groups);
+            Assert.Equal(new[] { new int[0], new[] { 1 } }, new[] { 0, 1 }.Split(0, null));
         }
 
         [Fact]
@@ -82,6 +83,15 @@ namespace Lorbetor.Tests
             new Thread(() => { Thread.Sleep(50); handle.Set(); }).Start();
 
             Assert.True(await handle);
+        }
+
+        [Fact]
+        public async Task AwaitingAnAutoResetEventLeavesItReset()
+        {
+            var handle = new AutoResetEvent(true);
+
+            Assert.True(await handle);
+            Assert.False(handle.WaitOne(500));
         }
 
         [Fact]

@@ -71,18 +71,9 @@ namespace Lorbetor
       if (comparer == null) comparer = EqualityComparer<TSource>.Default;
       using (var rator = source.GetEnumerator())
       {
-        bool first = true;
         IEnumerable<TSource> ret;
         while (SplitBody(rator, o => comparer.Equals(o, delimiter), out ret))
-        {
-          if (first)
-          {
-            first = false;
-            continue;
-          }
-
           yield return ret;
-        }
       }
     }
 
@@ -98,7 +89,12 @@ namespace Lorbetor
           break;
 
         var o = rator.Current;
-        if (pred(o)) break;
+        if (pred(o))
+        {
+          ret = list;
+          return true;
+        }
+
         list.Add(o);
       }
 

@@ -26,7 +26,7 @@ namespace Lorbetor
         {
           tokenReady.Wait();
           tokenReady.Dispose();
-          token.Unregister(handle);
+          token.Unregister(null);
           tcs.SetResult(!timedOut);
         }, null, timeoutInMs, true);
 
