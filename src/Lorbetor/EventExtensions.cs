@@ -28,8 +28,7 @@ namespace Lorbetor
             var addAction = add.CreateDelegate(actionType, source);
             var removeAction = remove.CreateDelegate(actionType, source);
             var constructor = runtimeType.GetConstructor(new[] {actionType, actionType, typeof(string)});
-            var result = constructor.Invoke(new object[] { addAction, removeAction, name });
-            return (RuntimeEvent) result;
+            return (RuntimeEvent) constructor.Invoke(new object[] { addAction, removeAction, name });
         }
     }
 }

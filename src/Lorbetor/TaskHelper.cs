@@ -16,7 +16,7 @@ namespace Lorbetor
     }
 
     #region Implementation
-    static Task<bool> AsTask(this WaitHandle handle, int timeoutInMs = -1)
+    static Task<bool> AsTask(this WaitHandle handle, int timeoutInMs = Timeout.Infinite)
     {
       var tcs = new TaskCompletionSource<bool>();
 
