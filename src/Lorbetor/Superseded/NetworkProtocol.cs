@@ -45,26 +45,25 @@ namespace Lorbetor
       if (AckRxRequired)
       {
         // Accept only RX
-        var fbuff = await ReadSingleMessageAsync(_stream);
-        var firstAck = Encoding.GetString(fbuff);
+        var firstAckBytes = await ReadSingleMessageAsync(_stream);
+        var firstAck = Encoding.GetString(firstAckBytes);
         var firstVerification = VerifyResponse(firstAck);
         if (firstVerification == Ack.ERR) throw new ProtocolException("Protocol error: " + Unescape(firstAck));
         if (firstVerification != Ack.RX) throw new ProtocolException("RX ack required prior to response: " + Unescape(firstAck));
       }
 
       // Read and return the result
-      var fbuff2 = await ReadSingleMessageAsync(_stream);
-      var ack = Encoding.GetString(fbuff2);
+      var ackBytes = await ReadSingleMessageAsync(_stream);
+      var ack = Encoding.GetString(ackBytes);
 
       var verification = VerifyResponse(ack);
       if (verification != Ack.OK) throw new ProtocolException("Protocol error: " + Unescape(ack));
 
-      // 4. Finally, did we get an actual result?
+      // Finally, did we get an actual result?
       if (AckIsSeperateMessage(command))
       {
-        var fbuff4 = await ReadSingleMessageAsync(_stream);
-        var ret = Unescape(Encoding.GetString(fbuff4));
-        return ret;
+        var resultBytes = await ReadSingleMessageAsync(_stream);
+        return Unescape(Encoding.GetString(resultBytes));
       }
       else
       {
